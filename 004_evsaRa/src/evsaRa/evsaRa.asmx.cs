@@ -267,7 +267,7 @@ namespace evsaRa
                                     {
                                         string file_name = jylsh + "_" + jccs + "_" + pssj.ToString("yyyyMMddHHmmss") + "_" + photo_code + ".jpg";
                                         string file_path = "";
-                                        if (io_control.SaveWjPhoto(file_name, file_data, ref file_path))
+                                        if (io_control.SaveWjPhoto(file_name, file_data, out file_path))
                                         {
                                             if (db_control.SaveOutlookCheckPhotoPath(jylsh, jccs, photo_code, pssj.ToString("yyyy-MM-dd HH:mm:ss"), file_path))
                                             {
@@ -340,7 +340,7 @@ namespace evsaRa
                                         if (rd.InitResultDataSuccess)
                                         {
                                             string result_img_path = "";
-                                            if (db_control.SaveOutLookCheckResult(rd, ref result_img_path))
+                                            if (db_control.SaveOutLookCheckResult(rd, out result_img_path))
                                             {
                                                 switch (io_control.InterfaceConfigs.WaitCarSource)
                                                 {
@@ -427,7 +427,7 @@ namespace evsaRa
                                                 switch (io_control.InterfaceConfigs.WaitCarSource)
                                                 {
                                                     case 0:
-                                                        if (db_control.SaveObdResult(rd, OBDResult_Save_Type.以联网待检OBD过程数据保存到云))
+                                                        if (db_control.SaveObdResult(rd, (int)OBDResult_Save_Type.以联网待检OBD过程数据保存到云))
                                                         {
                                                             if (db_control.UpdateWaitCarInfo(rd.JYLSH, rd.JCCS, true, false, false, ""))
                                                             {
@@ -448,7 +448,7 @@ namespace evsaRa
                                                         }
                                                         break;
                                                     case 1:
-                                                        if (db_control.SaveObdResult(rd, OBDResult_Save_Type.以未联网待检OBD过程数据保存到OBDResult表))
+                                                        if (db_control.SaveObdResult(rd, (int)OBDResult_Save_Type.以未联网待检OBD过程数据保存到OBDResult表))
                                                         {
                                                             xml_processing.Message = "OBD结果保存成功（不更新联网待检列表）";
                                                             xml_processing.Code = 1;
@@ -523,8 +523,9 @@ namespace evsaRa
                                     }
                                     else
                                     {
-                                        io_control.SaveLog(1, "保存OBD过程数据，" + process_data.ErrorInfo);
-                                        xml_processing.Message = process_data.ErrorInfo;
+                                        string error_info = process_data.ErrorInfo;
+                                        io_control.SaveLog(1, "保存OBD过程数据，" + error_info);
+                                        xml_processing.Message = error_info;
                                         return xml_processing.GetErrorXML;
                                     }
                                 }
@@ -567,7 +568,7 @@ namespace evsaRa
                                         return xml_processing.GetErrorXML;
                                     }
                                     List<System.Collections.Hashtable> htlst = new List<System.Collections.Hashtable>();
-                                    if (process_data.ReadObdProcessData(jylsh, jccs, user, ref htlst))
+                                    if (process_data.ReadObdProcessData(jylsh, jccs, user, out htlst))
                                     {
                                         xml_processing.HtDataList = htlst;
                                         xml_processing.Message = "查询成功";
@@ -576,8 +577,9 @@ namespace evsaRa
                                     }
                                     else
                                     {
-                                        io_control.SaveLog(1, "查询OBD过程数据，" + process_data.ErrorInfo);
-                                        xml_processing.Message = process_data.ErrorInfo;
+                                        string error_info = process_data.ErrorInfo;
+                                        io_control.SaveLog(1, "查询OBD过程数据，" + error_info);
+                                        xml_processing.Message = error_info;
                                         return xml_processing.GetErrorXML;
                                     }
                                 }
@@ -618,10 +620,10 @@ namespace evsaRa
                                         //检查记录是否存在
                                         string file_path = "";
                                         string get_time = "";
-                                        if (db_control.GetOutlookCheckPhotoPath(jylsh, jccs, photo_code, ref file_path, ref get_time))
+                                        if (db_control.GetOutlookCheckPhotoPath(jylsh, jccs, photo_code, out file_path, out get_time))
                                         {
                                             string file_data = "";
-                                            if (io_control.GetWjPhoto(file_path, ref file_data))
+                                            if (io_control.GetWjPhoto(file_path, out file_data))
                                             {
                                                 List<System.Collections.Hashtable> htlst = new List<System.Collections.Hashtable>();
                                                 System.Collections.Hashtable data_row = new System.Collections.Hashtable();

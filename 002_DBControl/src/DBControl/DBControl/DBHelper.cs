@@ -962,4 +962,13 @@ namespace DBControl
             }
         }
     }
+
+    /// <summary>
+    /// OBD结果保存方式，值即SaveObdResult的待检车辆来源
+    /// </summary>
+    public enum OBDResult_Save_Type
+    {
+        以联网待检OBD过程数据保存到云 = 0,                     //CLID从待检车辆表中获取
+        以未联网待检OBD过程数据保存到OBDResult表 = 1            //CLID即检验流水号
+    }
 }

@@ -651,7 +651,7 @@ namespace DataModel
             {
                 double cc;
                 double ec;
-                if (double.TryParse(condition_times, out cc) && double.TryParse(finish_times, out ec))
+                if (double.TryParse(finish_times, out cc) && double.TryParse(condition_times, out ec))
                 {
                     if (ec != 0)
                     {
