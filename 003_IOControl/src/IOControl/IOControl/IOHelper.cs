@@ -117,7 +117,7 @@ namespace IOControl
                     IniConfigModel ini_config_model = new IniConfigModel();
                     string config_full_name = ini_path + "\\AppConfig.ini";
                     StringBuilder str_tmp = new StringBuilder();
-                    str_tmp.Length = 2048;
+                    str_tmp.Capacity = 2048;
 
                     GetPrivateProfileString("软件配置", "是否保存日志", "Y", str_tmp, 2048, config_full_name);
                     if (str_tmp.ToString() == "Y")
@@ -273,7 +273,7 @@ namespace IOControl
             try
             {
                 StringBuilder temp = new StringBuilder();
-                temp.Length = 2048;
+                temp.Capacity = 2048;
                 DateTime lasttime = DateTime.Now;
                 GetPrivateProfileString("软件配置", "CompressCallFileTime", DateTime.Now.ToString(), temp, 2048, this.ini_path + "\\AppConfig.ini");
                 if (temp.ToString() != ""&&DateTime.TryParse(temp.ToString(),out lasttime))
@@ -358,9 +358,9 @@ namespace IOControl
             try
             {
                 string temp = this.interface_configs.OutLookPhotoSavePath;
-                string temp2 = "\\";
+                string temp2 = Path.DirectorySeparatorChar.ToString();
                 DateTime nowtime = DateTime.Now;
-                full_path_name = temp + temp2 + nowtime.ToString("yyyyMMdd HH").Replace(" ", "\\");
+                full_path_name = temp + temp2 + nowtime.ToString("yyyyMMdd HH").Replace(' ', Path.DirectorySeparatorChar);
 
                 if (!Directory.Exists(full_path_name))
                     try
@@ -372,7 +372,7 @@ namespace IOControl
                         error_info = "创建文件夹（" + full_path_name + "）出错：" + exx.Message;
                         return false;
                     }
-                full_path_name = full_path_name + "\\" + photo_name;
+                full_path_name = full_path_name + Path.DirectorySeparatorChar + photo_name;
                 using (MemoryStream photobase64strem = new MemoryStream(Convert.FromBase64String(photo)))
                 using (System.Drawing.Image photoimg = System.Drawing.Image.FromStream(photobase64strem))
                 using (System.Drawing.Bitmap newphoto = new System.Drawing.Bitmap(photoimg))
