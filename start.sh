@@ -16,6 +16,12 @@ mkdir -p "$run"
 cd "$web_root"
 MONO_IOMAP=all LD_LIBRARY_PATH="$web_root/bin" nohup fastcgi-mono-server4 /applications=/:"$web_root/" /socket=tcp:127.0.0.1:"$fastcgi_port" > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
+# 等待 fastcgi 端口可连接
+for i in $(seq 300); do
+    (exec 3<>"/dev/tcp/127.0.0.1/$fastcgi_port") 2>/dev/null && break
+    [ "$i" -lt 300 ] || { echo "fastcgi-mono-server4 未启动，见 $run/fastcgi.log" >&2; exit 1; }
+    sleep 0.1
+done
 
 sed -e "s|@HTTP_PORT@|$http_port|" -e "s|@FASTCGI_PORT@|$fastcgi_port|" -e "s|@WEB_ROOT@|$web_root|" "$top/004_evsaRa/nginx.conf" > "$run/nginx.conf"
 nginx -p "$run" -c "$run/nginx.conf"
