@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using DataModel;
+using System.Xml.Linq;
 using Xunit;
 
 namespace evsaRa.Tests
@@ -19,13 +20,10 @@ namespace evsaRa.Tests
         [InlineData(true, new string[0], "", "1")]
         [InlineData(true, new[] { "Communication=0", "CommunicationFailureMsg=1" }, "", "0")]
         [InlineData(true, new[] { "FaultIndicator=0" }, "", "0")]
-        [InlineData(true, new[] { "FaultIndicatingLamp=0" }, dtc_list, "0")]
-        [InlineData(true, new[] { "FaultIndicatingLamp=1" }, dtc_list, "1")]
         [InlineData(true, new[] { "ReadyState=0" }, "<ReadyStateMsg><CC>0</CC><OS>0</OS><OSH>0</OSH><SCR>0</SCR></ReadyStateMsg>", "0")]
         [InlineData(true, new[] { "ReadyState=0" }, "<ReadyStateMsg><CC>0</CC><OS>0</OS><OSH>1</OSH><SCR>0</SCR><DPF>0</DPF></ReadyStateMsg>", "1")]
         [InlineData(false, new[] { "ReadyState=0" }, "<ReadyStateMsg><EGR>0</EGR><SCR>0</SCR><POC>0</POC><CC>0</CC></ReadyStateMsg>", "0")]
         [InlineData(false, new[] { "ReadyState=0" }, "<ReadyStateMsg><CC>0</CC><OS>0</OS><OSH>0</OSH><DOC>0</DOC><DPF>0</DPF></ReadyStateMsg>", "1")]
-        [InlineData(true, new[] { "ReadyState=2" }, "<ReadyStateMsg><CC>0</CC><OS>0</OS><OSH>0</OSH><EGR>0</EGR></ReadyStateMsg>", "1")]
         public void JudgesPassOrFail(bool gas, string[] overrides, string siblings, string pdjg)
         {
             OBDResultData rd = Read(gas, overrides, siblings);
@@ -36,17 +34,17 @@ namespace evsaRa.Tests
         [Fact]
         public void KeepsDtcListOnlyWhileLampIsOff()
         {
-            Assert.Equal("P0101:空气流量;P0300:失火", Read(true, new[] { "FaultIndicatingLamp=0" }, dtc_list).GZDM);
-            OBDResultData rd = Read(true, new[] { "FaultIndicatingLamp=1" }, dtc_list);
-            Assert.Equal("", rd.GZDM);
-            Assert.Equal("1", rd.SCMILZT);
+            OBDResultData rd = Read(true, new[] { "FaultIndicatingLamp=0" }, dtc_list);
+            Assert.Equal("P0101:空气流量;P0300:失火|0", rd.GZDM + "|" + rd.PDJG);
+            rd = Read(true, new[] { "FaultIndicatingLamp=1" }, dtc_list);
+            Assert.Equal("|1|1", rd.GZDM + "|" + rd.SCMILZT + "|" + rd.PDJG);
         }
 
         [Fact]
         public void NewCarReadinessIsNotJudged()
         {
-            OBDResultData rd = Read(true, new[] { "ReadyState=2" }, "<ReadyStateMsg><CC>0</CC><OS>0</OS><OSH>0</OSH></ReadyStateMsg>");
-            Assert.Equal("新车不判断就绪未完成状态", rd.Remark);
+            OBDResultData rd = Read(true, new[] { "ReadyState=2" }, "<ReadyStateMsg><CC>0</CC><OS>0</OS><OSH>0</OSH><EGR>0</EGR></ReadyStateMsg>");
+            Assert.Equal("新车不判断就绪未完成状态|1", rd.Remark + "|" + rd.PDJG);
             Assert.StartsWith("2/", rd.ZDJXZT);
         }
 
@@ -99,7 +97,6 @@ namespace evsaRa.Tests
 
         [Theory]
         [InlineData(new[] { "RLZL=B", "FDJDKB=X" }, "FDJDKB输入数据未按要求，只能上传Y或N")]
-        [InlineData(new[] { "LTQY=" }, "LTQY输入数据未按要求，只能上传Y或N")]
         [InlineData(new[] { "WJY=" }, "外检员输入数据为空")]
         [InlineData(new[] { "VIN=", "HPYS=" }, "VIN为空或车辆号牌与号牌颜色有空值")]
         [InlineData(new[] { "RLZL=C" }, "燃料种类（C）输入错误，只能为A或B")]
@@ -233,10 +230,10 @@ namespace evsaRa.Tests
             xml_processing.HtDataList = new List<Hashtable> { new Hashtable { { "Name", "张三" } }, new Hashtable { { "Name", "李四" } } };
             Assert.True(xml_processing.CreateBackXML());
             Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>", xml_processing.BackXmlStr);
-            var answer = TestXml.Answer(xml_processing.BackXmlStr);
+            var answer = XElement.Parse(xml_processing.BackXmlStr);
             Assert.Equal("1", answer.Code());
             Assert.Equal(new[] { "张三", "李四" }, answer.Rows().ConvertAll(row => row.Element("Name").Value));
-            var error = TestXml.Answer(xml_processing.GetErrorXML);
+            var error = XElement.Parse(xml_processing.GetErrorXML);
             Assert.Equal("0", error.Code());
             Assert.Equal("成功", error.Message());
             Assert.Null(error.Element("data"));

@@ -71,7 +71,7 @@ namespace evsaRa.Tests
 
         public XElement Query(string jkid, string xml)
         {
-            return TestXml.Answer(new evsaRa().Query(jkid, xml));
+            return XElement.Parse(new evsaRa().Query(jkid, xml));
         }
 
         public XElement Query(string jkid, params string[] fields)

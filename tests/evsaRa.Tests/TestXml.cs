@@ -81,13 +81,8 @@ namespace evsaRa.Tests
         };
 
         /// <summary>
-        /// 解析返回XML：Code、Message及data中的行
+        /// 返回XML的Code、Message及data中的行
         /// </summary>
-        public static XElement Answer(string xml)
-        {
-            return XElement.Parse(xml);
-        }
-
         public static string Code(this XElement answer) { return answer.Element("Code").Value; }
 
         public static string Message(this XElement answer) { return answer.Element("Message").Value; }
