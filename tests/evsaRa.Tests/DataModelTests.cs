@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using DataModel;
 using System.Xml.Linq;
 using Xunit;
@@ -209,6 +210,20 @@ namespace evsaRa.Tests
             DataSet ds = TestXml.Read("<root><Query><JYLSH>JY1</JYLSH></Query><ENGINE><CALID>E1</CALID></ENGINE></root>");
             Assert.Equal("JY1", ds.Tables["Query"].Rows[0]["JYLSH"]);
             Assert.Equal("E1", ds.Tables["ENGINE"].Rows[0]["CALID"]);
+        }
+
+        [Fact]
+        public void ColumnsComeFromDataNotFromInlineSchema()
+        {
+            DataSet sent = new DataSet("root");
+            sent.Tables.Add("Query").Columns.Add("JCCS", typeof(int));
+            sent.Tables["Query"].Rows.Add(1);
+            StringWriter writer = new StringWriter();
+            sent.WriteXml(writer, XmlWriteMode.WriteSchema);
+
+            DataColumn jccs = TestXml.Read(writer.ToString()).Tables["Query"].Columns["JCCS"];
+            Assert.Equal(typeof(string), jccs.DataType);
+            Assert.Equal("1", jccs.Table.Rows[0][jccs]);
         }
 
         [Theory]

@@ -106,7 +106,7 @@ namespace evsaRa
                         stread = new StringReader(xmlStr);
                         xtr = new XmlTextReader(stread);
                         xtr.XmlResolver = null;
-                        ds_input_data.ReadXml(xtr);
+                        ds_input_data.ReadXml(xtr, XmlReadMode.InferSchema);     //忽略传入的内联架构，按数据推断（均为字符串列）
 
                         return true;
                     }

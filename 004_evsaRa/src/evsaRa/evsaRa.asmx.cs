@@ -20,6 +20,8 @@ namespace evsaRa
     {
         static bool HaveInitInterface = false;
 
+        static object init_locker = new object();        //并发的首次请求等待接口初始化完成
+
         static string start_path = AppDomain.CurrentDomain.BaseDirectory;
 
         static DBHelper db_control = null;
@@ -45,12 +47,13 @@ namespace evsaRa
             versonString = "220718.1414";
             versonString = "221022.1001";
             string returnInfo = "";
-            if (parameter.ToUpper() == "INIT")
+            lock (init_locker)
+            if ((parameter ?? "").ToUpper() == "INIT")
             {
                 if (!HaveInitInterface)
                     returnInfo = "接口初始化：" + this.InitInterface();
             }
-            else if (parameter.ToUpper() == "REINIT" && io_control != null)
+            else if ((parameter ?? "").ToUpper() == "REINIT" && io_control != null)
             {
                 io_control.IOStatus = false;
                 returnInfo = "接口重新初始化：" + this.InitInterface();
@@ -63,6 +66,7 @@ namespace evsaRa
         public string Query(string jkid, string xml)
         {
             XMLProcessing xml_processing = new XMLProcessing();
+            lock (init_locker)
             if (!HaveInitInterface)
             {
                 string info = this.InitInterface();
