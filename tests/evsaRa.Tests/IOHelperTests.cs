@@ -51,7 +51,9 @@ namespace evsaRa.Tests
         public void WithoutSettingsFileIsNotReady()
         {
             Directory.CreateDirectory(start_path);
-            Assert.False(new IOHelper(start_path).IOStatus);
+            IOHelper io_control = new IOHelper(start_path);
+            Assert.False(io_control.IOStatus);
+            Assert.False(io_control.SaveLog(1, "无配置"));
         }
 
         [Fact]

@@ -143,7 +143,7 @@ namespace IOControl
                                 if (outlook_photos_config.Length > 2)
                                 {
                                     ini_config_model.OutLookPhotos[i, 2] = outlook_photos_config[2];
-                                    ini_config_model.OutLookPhotos[i, 3] = outlook_photos_config[3];
+                                    ini_config_model.OutLookPhotos[i, 3] = outlook_photos_config.Length > 3 ? outlook_photos_config[3] : "1";
                                 }
                                 else
                                 {
@@ -195,8 +195,9 @@ namespace IOControl
                 }
                 return false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                error_info = ex.Message;
                 return false;
             }
 
@@ -208,6 +209,7 @@ namespace IOControl
         /// <param name="logs">日志内容</param>
         public bool SaveLog(int log_kind, string logs)
         {
+            if (interface_configs == null) return false;
             if (!interface_configs.IsSaveLogs) return true;
 
             FileStream fs = null;
@@ -275,7 +277,7 @@ namespace IOControl
                 StringBuilder temp = new StringBuilder();
                 temp.Capacity = 2048;
                 DateTime lasttime = DateTime.Now;
-                GetPrivateProfileString("软件配置", "CompressCallFileTime", DateTime.Now.ToString(), temp, 2048, this.ini_path + "\\AppConfig.ini");
+                GetPrivateProfileString("软件配置", "CompressCallFileTime", DateTime.MinValue.ToString(), temp, 2048, this.ini_path + "\\AppConfig.ini");
                 if (temp.ToString() != ""&&DateTime.TryParse(temp.ToString(),out lasttime))
                 {
                     
@@ -296,6 +298,7 @@ namespace IOControl
         /// <summary>
         /// 压缩历史调用日志
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private void CompressCallFile()
         {
             try
@@ -321,7 +324,8 @@ namespace IOControl
                                                 inFile.CopyTo(Compress);
                                     }
                                 }
-                                File.Delete(f.FullName);
+                                if (File.GetAttributes(f.FullName) != FileAttributes.Hidden)
+                                    File.Delete(f.FullName);
                             }
                             catch
                             {
@@ -411,7 +415,7 @@ namespace IOControl
                         MemoryStream ms = new MemoryStream();
                         photo2.Save(ms, photo2.RawFormat);
 
-                        string photostr = Convert.ToBase64String(ms.GetBuffer());
+                        string photostr = Convert.ToBase64String(ms.ToArray());
 
                         if (photostr.Length > 1600000)
                         {
@@ -435,7 +439,7 @@ namespace IOControl
                                 {
                                     ms = new MemoryStream();
                                     photo2.Save(ms, target, ep);
-                                    photo = Convert.ToBase64String(ms.GetBuffer());
+                                    photo = Convert.ToBase64String(ms.ToArray());
                                 }
                                 else
                                 {
