@@ -21,7 +21,7 @@ namespace DataModel
 
         public string ErrorInfo
         {
-            get { var info = error_info; error_info = ""; return info; }
+            get { lock (locker) { var info = error_info; error_info = ""; return info; } }
         }
 
         private object locker = new object();

@@ -19,9 +19,12 @@ namespace DataModel
         {
             get
             {
-                string buff = error_info;
-                error_info = "";
-                return buff;
+                lock (locker)
+                {
+                    string buff = error_info;
+                    error_info = "";
+                    return buff;
+                }
             }
         }
 
