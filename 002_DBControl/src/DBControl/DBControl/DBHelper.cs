@@ -38,10 +38,11 @@ namespace DBControl
                 string filename = start_path + "Config\\dbinfo.udl";            //数据库连接文件
                 if (!File.Exists(filename))                                     //判断文件是否存在
                 {
+                    error_info = "数据库连接文件（" + filename + "）不存在";
                     return;
                 }
-                StreamReader sr = new StreamReader(filename, Encoding.Default);     //以只读方式打开文件
                 string temp_line = "";                                              //读取文件的临时变量
+                using (StreamReader sr = new StreamReader(filename, Encoding.Default))     //以只读方式打开文件
                 for (int i = 0; i < 3; i++)                                         //udl文件的有效信息在第三行
                 {
                     temp_line = sr.ReadLine();
@@ -468,7 +469,7 @@ namespace DBControl
                                     return true;
                                 }
                             }
-                            error_info = "查询结果：" + result.ToString();
+                            error_info = "查询结果：" + result;
                             return false;
                         }
                         catch (Exception ex)                                    //执行SQL语句出错
@@ -696,11 +697,11 @@ namespace DBControl
                             cmd.Parameters.Clear();                                         //删除参数数组成员
                             if (i_res > 0)                             //插入成功返回大于0值，插入失败返回0
                             {
-                                cmd.CommandText = "select ID from OutLookCheck where CLHP = @CLHP and HPYS = @HPYS and VIN = @VIN and CheckTime = @CheckTime and CheckResult = @CheckResult";
+                                cmd.CommandText = "select max(ID) from OutLookCheck where CLHP = @CLHP and HPYS = @HPYS and VIN = @VIN and CheckTime = @CheckTime and CheckResult = @CheckResult";
                                 cmd.Parameters.AddWithValue("@CLHP", (object)result_model.HPHM ?? "");
                                 cmd.Parameters.AddWithValue("@HPYS", (object)result_model.HPYS ?? "");
                                 cmd.Parameters.AddWithValue("@VIN", (object)result_model.VIN ?? "");
-                                cmd.Parameters.AddWithValue("@CheckTime", result_model.KSSJ.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                                cmd.Parameters.AddWithValue("@CheckTime", result_model.KSSJ);
                                 cmd.Parameters.AddWithValue("@CheckResult", (object)result_model.RESULT ?? "");
                                 object result = cmd.ExecuteScalar();                        //执行SQL并返回
                                 cmd.Parameters.Clear();                                     //删除参数数组成员
