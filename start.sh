@@ -3,7 +3,7 @@
 # 端口：EVSARA_HTTP_PORT（默认 8080）、EVSARA_FASTCGI_PORT（默认 9000）；进程号记录在 .run/ 中，由 stop.sh 停止。
 set -euo pipefail
 top=$(cd "$(dirname "$0")" && pwd)
-web_root=$top/004_evsaRa/src/evsaRa
+web_root=$top/evsaRa
 run=$top/.run
 http_port=${EVSARA_HTTP_PORT:-8080}
 fastcgi_port=${EVSARA_FASTCGI_PORT:-9000}
@@ -23,6 +23,6 @@ for i in $(seq 300); do
     sleep 0.1
 done
 
-sed -e "s|@HTTP_PORT@|$http_port|" -e "s|@FASTCGI_PORT@|$fastcgi_port|" -e "s|@WEB_ROOT@|$web_root|" "$top/004_evsaRa/nginx.conf" > "$run/nginx.conf"
+sed -e "s|@HTTP_PORT@|$http_port|" -e "s|@FASTCGI_PORT@|$fastcgi_port|" -e "s|@WEB_ROOT@|$web_root|" "$top/nginx.conf" > "$run/nginx.conf"
 nginx -p "$run" -c "$run/nginx.conf"
 echo "http://127.0.0.1:$http_port/evsaRa.asmx"
