@@ -639,11 +639,11 @@ namespace DBControl
         /// 新增外检检测结果记录插入到数据库
         /// </summary>
         /// <param name="result_model">外检检测结果数据模型</param>
-        /// <param name="oulookcheck_id">数据库返回的外检记录ID</param>
+        /// <param name="outlookcheck_id">数据库返回的外检记录ID</param>
         /// <returns>插入成功返回true且ID有效，否则返回false</returns>
-        public bool SaveOutLookCheckResult(OutLookCheckResultData result_model, out string oulookcheck_id)
+        public bool SaveOutLookCheckResult(OutLookCheckResultData result_model, out string outlookcheck_id)
         {
-            oulookcheck_id = "";
+            outlookcheck_id = "";
             try
             {
                 if (!db_status)                                                 //判断数据库连接状态
@@ -708,7 +708,7 @@ namespace DBControl
                                 con.Close();                                                //关闭数据库
                                 if (result != null && result.ToString() != "")              //插入成功获取的ID不为NULL且不为空
                                 {
-                                    oulookcheck_id = result.ToString();                     //记录生成的ID
+                                    outlookcheck_id = result.ToString();                    //记录生成的ID
                                     return true;
                                 }
                                 else                                                        //插入成功但无法获取生成ID

@@ -132,7 +132,7 @@ namespace DataModel
                         if (rows != null && rows.Count() > 0)
                         {
                             //已经存在
-                            bool some_null = true;
+                            bool all_required_uploaded = true;
                             for (int i = 0; i < dt_photo_data.Columns.Count; i++)
                             {
                                 if (rows[0][i] == null || rows[0][i].ToString() == "")
@@ -144,14 +144,14 @@ namespace DataModel
                                             string code_limit = rlzl == "A" ? photo_limit[j, 1] : photo_limit[j, 2];
                                             if (code_limit == "1")//1 为必导
                                             {
-                                                some_null = false;
+                                                all_required_uploaded = false;
                                                 break;
                                             }
                                         }
                                     }
                                 }
                             }
-                            if (some_null)
+                            if (all_required_uploaded)
                             {
                                 return true;
                             }

@@ -343,13 +343,13 @@ namespace evsaRa
                                         OutLookCheckResultData rd = new OutLookCheckResultData(xml_processing.Ds_InputData.Tables["Query"]);
                                         if (rd.InitResultDataSuccess)
                                         {
-                                            string result_img_path = "";
-                                            if (db_control.SaveOutLookCheckResult(rd, out result_img_path))
+                                            string outlookcheck_id = "";
+                                            if (db_control.SaveOutLookCheckResult(rd, out outlookcheck_id))
                                             {
                                                 switch (io_control.InterfaceConfigs.WaitCarSource)
                                                 {
                                                     case 0:
-                                                        if (db_control.UpdateWaitCarInfo(rd.JYLSH, rd.JCCS, false, false, true, result_img_path))
+                                                        if (db_control.UpdateWaitCarInfo(rd.JYLSH, rd.JCCS, false, false, true, outlookcheck_id))
                                                         {
                                                             xml_processing.Message = "外检结果数据保存成功且更新待检车辆信息外检信息成功";
                                                             xml_processing.Code = 1;
