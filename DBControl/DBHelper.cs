@@ -514,8 +514,8 @@ namespace DBControl
                             {
                                 case 0:
                                     cmd.CommandText = "select CLID from [待检车辆] where JYLSH = @JYLSH and JCCS = @JCCS";       //SQL语句
-                                    cmd.Parameters.AddWithValue("@JYLSH", (object)result_model.JYLSH ?? "");
-                                    cmd.Parameters.AddWithValue("@JCCS", (object)result_model.JCCS ?? "");
+                                    cmd.Parameters.AddWithValue("@JYLSH", result_model.JYLSH ?? "");
+                                    cmd.Parameters.AddWithValue("@JCCS", result_model.JCCS ?? "");
                                     con.Open();                                     //打开数据库
                                     object temp_result = cmd.ExecuteScalar();       //执行SQL语句获取CLID
                                     cmd.Parameters.Clear();                         //清除SQLCommand参数
@@ -540,7 +540,7 @@ namespace DBControl
                             }
 
                             cmd.CommandText = "select COUNT(*) from [OBD] where CLID = @CLID";     //SQL语句查询记录是否存在
-                            cmd.Parameters.AddWithValue("@CLID", (object)result_model.CLID ?? "");
+                            cmd.Parameters.AddWithValue("@CLID", result_model.CLID ?? "");
                             object result = cmd.ExecuteScalar();                //执行SQL语句
                             cmd.Parameters.Clear();                             //清除SQLCommand参数
                             if (result != null && (Int32)result > 0)            //查询语句执行的结果不为NULL且记录数大于0则更新
@@ -698,11 +698,11 @@ namespace DBControl
                             if (i_res > 0)                             //插入成功返回大于0值，插入失败返回0
                             {
                                 cmd.CommandText = "select max(ID) from OutLookCheck where CLHP = @CLHP and HPYS = @HPYS and VIN = @VIN and CheckTime = @CheckTime and CheckResult = @CheckResult";
-                                cmd.Parameters.AddWithValue("@CLHP", (object)result_model.HPHM ?? "");
-                                cmd.Parameters.AddWithValue("@HPYS", (object)result_model.HPYS ?? "");
-                                cmd.Parameters.AddWithValue("@VIN", (object)result_model.VIN ?? "");
+                                cmd.Parameters.AddWithValue("@CLHP", result_model.HPHM ?? "");
+                                cmd.Parameters.AddWithValue("@HPYS", result_model.HPYS ?? "");
+                                cmd.Parameters.AddWithValue("@VIN", result_model.VIN ?? "");
                                 cmd.Parameters.AddWithValue("@CheckTime", result_model.KSSJ);
-                                cmd.Parameters.AddWithValue("@CheckResult", (object)result_model.RESULT ?? "");
+                                cmd.Parameters.AddWithValue("@CheckResult", result_model.RESULT ?? "");
                                 object result = cmd.ExecuteScalar();                        //执行SQL并返回
                                 cmd.Parameters.Clear();                                     //删除参数数组成员
                                 con.Close();                                                //关闭数据库

@@ -674,7 +674,6 @@ namespace DataModel
             }
         }
         #region 原始数据对象
-        #region 原始数据对象
         public string JYLSH
         {
             get { return jylsh; }
@@ -933,7 +932,6 @@ namespace DataModel
         private string by3;
         private string jylsh;
         private string jccs;
-        #endregion
         #endregion
     }
 }

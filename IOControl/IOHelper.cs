@@ -164,7 +164,7 @@ namespace IOControl
                     try
                     {
                         GetPrivateProfileString("转发接口配置", "启用接口转发", "N", str_tmp, 2048, config_full_name);
-                        ini_config_model.TransmitActive = str_tmp.ToString() == "Y" ? true : false;
+                        ini_config_model.TransmitActive = str_tmp.ToString() == "Y";
                         GetPrivateProfileString("转发接口配置", "转发接口模式", "", str_tmp, 2048, config_full_name);
                         ini_config_model.TransmitKind = str_tmp.ToString();
                         GetPrivateProfileString("转发接口配置", "参数1", "", str_tmp, 2048, config_full_name);
@@ -361,10 +361,7 @@ namespace IOControl
             full_path_name = "";
             try
             {
-                string temp = this.interface_configs.OutLookPhotoSavePath;
-                string temp2 = Path.DirectorySeparatorChar.ToString();
-                DateTime nowtime = DateTime.Now;
-                full_path_name = temp + temp2 + nowtime.ToString("yyyyMMdd HH").Replace(' ', Path.DirectorySeparatorChar);
+                full_path_name = this.interface_configs.OutLookPhotoSavePath + Path.DirectorySeparatorChar + DateTime.Now.ToString("yyyyMMdd HH").Replace(' ', Path.DirectorySeparatorChar);
 
                 if (!Directory.Exists(full_path_name))
                     try
