@@ -314,18 +314,16 @@ namespace IOControl
                         {
                             try
                             {
-                                using (FileStream inFile = f.OpenRead())
+                                if (File.GetAttributes(f.FullName) != FileAttributes.Hidden)
                                 {
-
-                                    if (File.GetAttributes(f.FullName) != FileAttributes.Hidden)
+                                    using (FileStream inFile = f.OpenRead())
                                     {
                                         using (FileStream outFile = File.Create(f.FullName.Replace(".log", ".zip")))
                                             using (var Compress = new System.IO.Compression.GZipStream(outFile, System.IO.Compression.CompressionMode.Compress))
                                                 inFile.CopyTo(Compress);
                                     }
-                                }
-                                if (File.GetAttributes(f.FullName) != FileAttributes.Hidden)
                                     File.Delete(f.FullName);
+                                }
                             }
                             catch
                             {
